@@ -78,17 +78,12 @@ namespace UpdateVCT
     }
 
     /// <summary>
-    /// VCT中的坐标点
+    /// VCT中的坐标点：VCTWriter的SystemPoint，可转为ESRI点
     /// </summary>
-    public class SimplePoint
+    public class SimplePoint : VCTWriter.SystemPoint
     {
-        public double X;
-        public double Y;
-
-        public SimplePoint(double x, double y)
+        public SimplePoint(double x, double y) : base(x, y)
         {
-            X = x;
-            Y = y;
         }
 
         /// <summary>
