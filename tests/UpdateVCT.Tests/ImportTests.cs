@@ -94,6 +94,18 @@ namespace UpdateVCT.Tests
         }
 
         [Fact]
+        public void SimplifyMendsAPolygonWhoseHoleIsListedFirst()
+        {
+            IFeatureWorkspace pFeatWork = NewWorkspace();
+            VCTReader pReader = Reader(Sample().Replace("4\n2001,2002,0,2004", "4\n2004,0,2001,2002"), pFeatWork, new List<string>());
+            pReader.Simplify = true;
+
+            Assert.True(pReader.ExecuteImport());
+
+            Assert.StartsWith("3001|'2001010100'|'00000001'|'0103'|'灌木林地'|9100|2026-05-01|[100 100,100 0,0 0,0 100,100 100](30 30,60 30,60 60,30 60,30 30)\n", Dump(pFeatWork.OpenFeatureClass("DLTBGX")));
+        }
+
+        [Fact]
         public void FailsWithoutThePointSection()
         {
             List<string> log = new List<string>();
