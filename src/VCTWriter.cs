@@ -2146,9 +2146,11 @@ namespace UpdateVCT
                         }
                         continue;
                     }
-                    // Polygons that no boundary line references are skipped entirely, with no
-                    // attribute row, line record or log message.
-                    if (dicLines.ContainsKey(bsm))
+                    // The boundary lines' SS*BSM fields hold the stored code, which ResetBSM
+                    // replaces in bsm. Polygons that no boundary line references are skipped
+                    // entirely, with no attribute row, line record or log message.
+                    int nStoredBsm = GetIntegerValue(pFeature, pPolyFieldIndex[0]);
+                    if (dicLines.ContainsKey(nStoredBsm))
                     {
                         AddAttribute(strAttri);
                         WriteLine(bsm.ToString());
@@ -2158,7 +2160,7 @@ namespace UpdateVCT
                         pArea = pPolygon as IArea;
                         WriteLine(string.Format("{0:F6},{1:F6}", pArea.LabelPoint.X, pArea.LabelPoint.Y));
                         //GroupOIDs
-                        pPolyLines = dicLines[bsm];
+                        pPolyLines = dicLines[nStoredBsm];
                         // GroupOIDs consumes the list: it removes every line it places. The
                         // dictionary entry is empty afterwards.
                         GroupOIDs(pPolygon, pPolyLines, ref pOutPutLines, ref dicLineFeat);
@@ -2216,7 +2218,7 @@ namespace UpdateVCT
                         if (nSumCount % 10000 == 0) { Flush(); }
                         // The entry is removed after use, so a second polygon with the same code
                         // finds nothing and is skipped.
-                        dicLines.Remove(bsm);
+                        dicLines.Remove(nStoredBsm);
                         ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pPolygon);
                         pPolygon = null;
 

@@ -92,6 +92,19 @@ namespace UpdateVCT.Tests
             Assert.Contains("PointBegin\n1\n2001030100\n", sText);
             Assert.Contains("LXDWGX\n1,2001030100,0101,12.5\nTableEnd\nXZDWGX\n2,2001020100,1003,5\nTableEnd\n", sText);
 
+            // With StrictTopo on, parcels still find their boundary lines by their stored codes.
+            pWriter = Writer(new List<string>());
+            pWriter.ResetBSM = true;
+            string sPath;
+            sText = Export(pWriter, Classes(pFeatWork, "DLJXGX", "DLTBGX"), out sPath);
+            Assert.Contains("DLJXGX\n1,2001040000,1,3001,\n2,2001040000,1,3001,\n3,2001040000,1,3001,3002\n4,2001040000,1,3002,\nTableEnd\n", sText);
+            Assert.Contains("PolygonBegin\n5\n2001010100\n地类图斑更新\n", sText);
+            Assert.Contains("\n4\n2,3,0,1\n6\n", sText);
+            Assert.Contains("\n2\n3,-4\nPolygonEnd\n", sText);
+            IFeatureWorkspace pAgain = NewWorkspace();
+            Assert.True(new VCTReader(sPath, pAgain).ExecuteImport());
+            Assert.Equal(Dump(pFeatWork.OpenFeatureClass("DLTBGX")).Replace("3001|", "5|").Replace("3002|", "6|"), Dump(pAgain.OpenFeatureClass("DLTBGX")));
+
             pWriter = Writer(new List<string>());
             pWriter.DicFilter["DLTBGX"] = "DLBM = '0101'";
             sText = Export(pWriter, Classes(pFeatWork, "DLJXGX", "DLTBGX"), out _);
