@@ -118,43 +118,43 @@ namespace UpdateVCT
             // than expected is passed over, and its BEGIN is reported missing.
             if (!ReadVCTHead())
             {
-                
+                ClearResource();
                 return false;
             }
            
             if (!ReadVCTFeatureCode())
             {
-                
+                ClearResource();
                 return false;
             }
            
             if (!ReadVCTTableStruct())
             {
-               
+                ClearResource();
                 return false;
             }
            
             if (!ReadVCTPoint())
             {
-                
+                ClearResource();
                 return false;
             }
             if (!ReadVCTLine())
             {
-                
+                ClearResource();
                 return false;
             }
             if (!ReadVCTPolygon())
             {
-               
+                ClearResource();
                 return false;
             }
             if (!ReadVCTAnnotation())
             {
-               
+                ClearResource();
                 return false;
             }
-            bool bGS = false;
+            bool bGS = true;
             // The zone keys collected by RecDH decide the projection before any feature class is
             // created. Keys 12–23 are taken as 6-degree zones with central meridian 6·zone−3 (zone
             // 20 → 117). Keys 25–45 are taken as 3-degree zones with meridian 3·zone (zone 39 →
@@ -181,9 +181,9 @@ namespace UpdateVCT
                     }
                 }
             }
-            // If the zone-derived meridian has no matching projection, fall back to the unit,
-            // scale and meridian read from the header, and to the zone-number flag taken from the
-            // first line.
+            // If no zone key gives a matching projection, fall back to the unit, scale and
+            // meridian read from the header, and to the zone-number flag taken from the first
+            // line.
             if (bGS)
             {
                 m_SpatialRef = ExportSpatialReference(m_Unit, m_Scale, m_Meridinan, m_bHasZoneNum);
@@ -196,7 +196,7 @@ namespace UpdateVCT
             }
             if (!ReadVCTAttribute())
             {
-               
+                ClearResource();
                 return false;
             }
           
@@ -300,14 +300,14 @@ namespace UpdateVCT
                         break;
                     }
                     GetSubString(sLine, m_HeadDelimiter, strList);
-                    // A malformed header line is only reported here. Its value is still read
-                    // below.
+                    // A malformed header line is only reported here. Its value, empty without a
+                    // colon, is still read below.
                     if (strList.Count != 2)
                     {
                         LogMsg("格式不正确:" + sLine, enumReportType.rtWarning);
                     }
                     sBuf = strList[0].Trim();
-                    sBuf2 = strList[1].Trim();
+                    sBuf2 = strList.Count > 1 ? strList[1].Trim() : "";
                     sBuf = sBuf.ToUpper();
                     sBuf2 = sBuf2.ToUpper();
                     if (sBuf == "DATAMARK")
@@ -330,7 +330,11 @@ namespace UpdateVCT
                         {
                             m_Unit = esriUnits.esriMeters;
                         }
-                        else if (sBuf2 != "D")
+                        else if (sBuf2 == "D")
+                        {
+                            m_Unit = esriUnits.esriDecimalDegrees;
+                        }
+                        else
                         {
                             LogMsg("不支持的单位:" + sBuf2, enumReportType.rtWarning);
                         }
@@ -391,7 +395,7 @@ namespace UpdateVCT
                     }
                     else if (sBuf == "SEPARATOR")
                     {
-                        m_Delimiter = ',';
+                        m_Delimiter = sBuf2.Length > 0 ? sBuf2[0] : ',';
                     }
                     else if (sBuf == "DATE")
                     {
@@ -1018,9 +1022,8 @@ namespace UpdateVCT
                     ReadToTableEnd();
                     return;
                 }
-                // The geometry type comes from the feature-code section as written. ClsLayerBase
-                // is constructed with it lower-cased, and ReadTableAttribute matches it against
-                // upper-case names.
+                // The geometry type comes from the feature-code section. ClsLayerBase holds it
+                // upper-cased, as ReadTableAttribute matches it against upper-case names.
                 switch (pLyr.m_GeomType)
                 {
                     case "POINT":
@@ -1580,8 +1583,8 @@ namespace UpdateVCT
                 {
                     case esriFieldType.esriFieldTypeString:
                         rValue = value;
-                        // Text longer than the field width is cut to the width.
-                        if (value.Length > field.FieldLength)
+                        // Text longer than a given field width is cut to the width.
+                        if (field.FieldLength > 0 && value.Length > field.FieldLength)
                         {
                             rValue = value.Substring(0, field.FieldLength);
                         }

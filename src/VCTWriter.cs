@@ -2048,7 +2048,7 @@ namespace UpdateVCT
                         }
                     }
                     if (sbResult.Length > 0)
-                        sbResult.Length -= 1;
+                        sbResult.Length -= (tmpBsm % 8 == 0) ? 2 : 1;
                     else
                     {
                         BadCount++;
@@ -2150,7 +2150,7 @@ namespace UpdateVCT
                     // replaces in bsm. Polygons that no boundary line references are skipped
                     // entirely, with no attribute row, line record or log message.
                     int nStoredBsm = GetIntegerValue(pFeature, pPolyFieldIndex[0]);
-                    if (dicLines.ContainsKey(nStoredBsm))
+                    if (dicLines != null && dicLines.ContainsKey(nStoredBsm))
                     {
                         AddAttribute(strAttri);
                         WriteLine(bsm.ToString());
@@ -2202,7 +2202,7 @@ namespace UpdateVCT
                         // An empty list means no boundary line could be chained for this polygon.
                         // The record is still written, with a count of 0 and an empty line.
                         if (sbResult.Length > 0)
-                            sbResult.Length -= 1;
+                            sbResult.Length -= (nCount % 8 == 0) ? 2 : 1;
                         else
                         {
                             BadCount++;
@@ -3169,7 +3169,7 @@ namespace UpdateVCT
                     string strPath = m_TmpWorkspace.PathName;
                     ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(m_TmpWorkspace);
                     m_TmpWorkspace = null;
-                    System.IO.File.Delete(strPath);
+                    System.IO.Directory.Delete(strPath, true);
                 }
                 GC.Collect();
                 return true;

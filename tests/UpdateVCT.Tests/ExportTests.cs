@@ -80,6 +80,31 @@ namespace UpdateVCT.Tests
             Assert.Contains("\n2\n2001,2002\n3002\n", sText);
             // 3002 walks line 2003 backwards.
             Assert.Contains("\n2\n2002,-2003\nPolygonEnd\n", sText);
+
+            // A parcel bounded by eight lines: its reference list fills one line exactly.
+            double[] xy = { 300, 0, 300, 50, 300, 100, 350, 100, 400, 100, 400, 50, 400, 0, 350, 0 };
+            object opt = System.Type.Missing;
+            for (int i = 0; i < 8; i++)
+            {
+                IPointCollection pLine = new PolylineClass();
+                for (int j = 2 * i; j < 2 * i + 4; j += 2)
+                {
+                    IPoint pPoint = new PointClass();
+                    pPoint.PutCoords(X0 + xy[j % 16], Y0 + xy[(j + 1) % 16]);
+                    pLine.AddPoint(pPoint, ref opt, ref opt);
+                }
+                Insert(pFeatWork.OpenFeatureClass("DLJXGX"), (IGeometry)pLine, "BSM", 2011 + i, "YSDM", "2001040000", "BGXW", "1", "SSTBBSM1", 3003);
+            }
+            IPolygon pPolygon = new PolygonClass();
+            ((IGeometryCollection)pPolygon).AddGeometry(Ring(xy), ref opt, ref opt);
+            Insert(pFeatWork.OpenFeatureClass("DLTBGX"), pPolygon, "BSM", 3003, "YSDM", "2001010100");
+            string sPath;
+            Export(Writer(new List<string>()), Classes(pFeatWork, "DLJXGX", "DLTBGX"), out sPath);
+            Assert.Contains("\n8\n2011,2012,2013,2014,2015,2016,2017,2018\nPolygonEnd\n", File.ReadAllText(sPath, GB2312).Replace(System.Environment.NewLine, "\n"));
+
+            // Without its boundary line layer the parcel layer writes no record, but its table is closed.
+            sText = Export(Writer(new List<string>()), Classes(pFeatWork, "DLTBGX"), out _);
+            Assert.Contains("AttributeBegin\nDLTBGX\nTableEnd\nAttributeEnd\n", sText);
         }
 
         [Fact]

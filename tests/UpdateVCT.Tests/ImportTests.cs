@@ -49,6 +49,25 @@ namespace UpdateVCT.Tests
         }
 
         [Fact]
+        public void TakesTheHeaderUnitMeridianAndSeparator()
+        {
+            // Coordinates without a zone number: the header's meridian 117 gives the 3-degree system by meridian.
+            IFeatureWorkspace pFeatWork = Import(Sample().Replace("39500", "500"));
+            Assert.Equal(2384, ((IGeoDataset)pFeatWork.OpenFeatureClass("DLTBGX")).SpatialReference.FactoryCode);
+
+            // Degrees give the geographic system.
+            pFeatWork = Import(Sample().Replace("39500", "500").Replace("Unit:M", "Unit:D"));
+            Assert.Equal(4610, ((IGeoDataset)pFeatWork.OpenFeatureClass("DLTBGX")).SpatialReference.FactoryCode);
+
+            IFeatureWorkspace pComma = Import(Sample());
+            pFeatWork = Import(Sample().Replace(",", ";"));
+            foreach (string sName in new[] { "LXDWGX", "DLJXGX", "XZDWGX", "DLTBGX" })
+            {
+                Assert.Equal(Dump(pComma.OpenFeatureClass(sName)), Dump(pFeatWork.OpenFeatureClass(sName)));
+            }
+        }
+
+        [Fact]
         public void LogsParcelsWhoseBoundaryLineHasAnotherFeatureCode()
         {
             List<string> log = new List<string>();
@@ -118,13 +137,15 @@ namespace UpdateVCT.Tests
         [Fact]
         public void CutsTextToItsWidthAndLeavesABlankNumberEmpty()
         {
-            string sText = Sample().Replace("3001,2001010100,00000001,0103,灌木林地,9100.00,", "3001,2001010100,000000019,0103,灌木林地, ,");
+            // DLMC is declared without a width, which keeps its text whole.
+            string sText = Sample().Replace("3001,2001010100,00000001,0103,灌木林地,9100.00,", "3001,2001010100,000000019,0103,灌木林地, ,").Replace("DLMC,Char,60", "DLMC,Char");
 
             IFeatureWorkspace pFeatWork = Import(sText);
 
             IFeature pParcel = pFeatWork.OpenFeatureClass("DLTBGX").Search(null, false).NextFeature();
             Assert.Equal("00000001", pParcel.get_Value(pParcel.Fields.FindField("TBBH")));
             Assert.Equal(DBNull.Value, pParcel.get_Value(pParcel.Fields.FindField("TBMJ")));
+            Assert.Equal("灌木林地", pParcel.get_Value(pParcel.Fields.FindField("DLMC")));
         }
     }
 }
