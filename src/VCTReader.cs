@@ -204,7 +204,7 @@ namespace UpdateVCT
             // reads DicDH and the topology dictionaries, which are not cleared.
             ClearResource();
             
-            TimeSpan pTimeSpan = (TimeSpan)(DateTime.Now - pStart);
+            TimeSpan pTimeSpan = DateTime.Now - pStart;
             RecError();
             LogMsg("-------------------------------------------------------------------------------", enumReportType.rtInform);
             LogMsg(string.Format("导入完成,总耗时:{0}小时{1}分{2}秒\r\n", pTimeSpan.Hours, pTimeSpan.Minutes, pTimeSpan.Seconds), enumReportType.rtInform);
@@ -292,7 +292,7 @@ namespace UpdateVCT
 
                 string sBuf;
                 string sBuf2;
-                IList<string> strList = new List<string>(); ;
+                IList<string> strList = new List<string>();
                 while (ReadLine(out sLine))
                 {
                     if (sLine.ToUpper() == "HEADEND")
@@ -1163,7 +1163,7 @@ namespace UpdateVCT
                 {
                     StopEditing();
                 }
-                TimeSpan pTimeSpan = (TimeSpan)(DateTime.Now - pStart);
+                TimeSpan pTimeSpan = DateTime.Now - pStart;
 
                 LogMsg(string.Format("导入" + attriTable + "结束,成功导入{3}要素,耗时:{0}小时{1}分{2}秒", pTimeSpan.Hours, pTimeSpan.Minutes, pTimeSpan.Seconds, iCount), enumReportType.rtInform);
                 return true;
@@ -1318,7 +1318,7 @@ namespace UpdateVCT
                 {
                     SimplifyEx(ref pPoly);
                 }
-                return pPoly as IPolygon;
+                return pPoly;
             }
             catch
             {
@@ -1427,7 +1427,7 @@ namespace UpdateVCT
                 {
                     StopEditing();
                 }
-                TimeSpan pTimeSpan = (TimeSpan)(DateTime.Now - pStart);
+                TimeSpan pTimeSpan = DateTime.Now - pStart;
                 LogMsg(string.Format("导入" + attriTable + "结束,成功导入{3}要素,耗时:{0}小时{1}分{2}秒", pTimeSpan.Hours, pTimeSpan.Minutes, pTimeSpan.Seconds, iCount), enumReportType.rtInform);
                 return true;
             }
@@ -1527,7 +1527,7 @@ namespace UpdateVCT
                 pFCursor.Flush();
                 ComReleaser.ReleaseCOMObject(pFCursor);
                 pFCursor = null;
-                TimeSpan pTimeSpan = (TimeSpan)(DateTime.Now - pStart);
+                TimeSpan pTimeSpan = DateTime.Now - pStart;
 
                 LogMsg(string.Format("导入" + attriTable + "结束,成功导入{3}要素,耗时:{0}小时{1}分{2}秒", pTimeSpan.Hours, pTimeSpan.Minutes, pTimeSpan.Seconds, iCount), enumReportType.rtInform);
                 // For points, the log is written before the edit session stops. Lines and polygons
@@ -2487,7 +2487,7 @@ namespace UpdateVCT
             {
                 // Every part of the split becomes a number, and unparsable parts become NaN. The
                 // list is cleared first and then reused by the caller.
-                dblList.Add(ToDouble((string)(SubStrArry[i])));
+                dblList.Add(ToDouble(SubStrArry[i]));
             }
         }
 
