@@ -969,10 +969,9 @@ namespace UpdateVCT
                     }
                     else
                     {
-                        string TabName = sLine.ToUpper();
                         // The table name is upper-cased here. ReadTableAttribute expects it in
                         // that form when looking up the layer and the field list.
-                        ReadTableAttribute(TabName);//tabName已经转为大写
+                        ReadTableAttribute(sLine.ToUpper());//tabName已经转为大写
                     }
                 }
             }
@@ -1577,9 +1576,8 @@ namespace UpdateVCT
         {
             try
             {
-                esriFieldType sQLType = field.FieldType;
                 object rValue = DBNull.Value;
-                switch (sQLType)
+                switch (field.FieldType)
                 {
                     case esriFieldType.esriFieldTypeString:
                         rValue = value;
@@ -1590,7 +1588,7 @@ namespace UpdateVCT
                         }
                         break;
                     case esriFieldType.esriFieldTypeInteger:
-                        if (value.ToString().Trim() != "")
+                        if (value.Trim() != "")
                         {
                             // Integer and double values are converted only when the text is not
                             // blank. Blank text stays DBNull.
@@ -1602,7 +1600,7 @@ namespace UpdateVCT
                         }
                         break;
                     case esriFieldType.esriFieldTypeDouble:
-                        if (value.ToString().Trim() != "")
+                        if (value.Trim() != "")
                         {
                             rValue = Convert.ToDouble(value);
                         }
@@ -1633,8 +1631,7 @@ namespace UpdateVCT
                         }
                         if (nYear > 0 && nMonth > 0 && nDay > 0)
                         {
-                            DateTime tempDateTime = new DateTime(nYear, nMonth, nDay);
-                            rValue = tempDateTime;
+                            rValue = new DateTime(nYear, nMonth, nDay);
                         }
                         break;
                 }
@@ -2644,7 +2641,7 @@ namespace UpdateVCT
                 lineYSDM = m_DicLines[lineBSM].YSDM;//线的要素代码
 
                 //拓扑要求：一个面的要素代码为2001010100，组成该面的线的要素代码为2001040000
-                string sFeaCode, sFeaCode2;
+                string sFeaCode;
                 List<int> tmpList;
 
                 // Each polygon feature code is paired with the one line feature code its boundary
