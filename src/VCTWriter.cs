@@ -1798,7 +1798,7 @@ namespace UpdateVCT
                 IList<int> pPolyLines = null;
                 IList<IList<int>> pOutPutLines = new List<IList<int>>();
                 IPolygon pPolygon = null;
-                int tmpBsm;
+                int nRefCount;
 
                 int nSumCount = 0;
                 int nEcount = 0;
@@ -1862,15 +1862,15 @@ namespace UpdateVCT
                     GroupOIDs(pPolygon, pPolyLines, ref pOutPutLines, ref dicLineFeat);
 
                     sbResult.Length = 0;
-                    tmpBsm = 0;
+                    nRefCount = 0;
                     for (int i = 0; i < pOutPutLines.Count; i++)
                     {
                         // 空间拓扑的界址点有问题，外环与内环都有Ring=1
                         if (i > 0)
                         {
                             sbResult.Append("0");
-                            tmpBsm += 1;
-                            if (tmpBsm % 8 == 0)
+                            nRefCount += 1;
+                            if (nRefCount % 8 == 0)
                             {
                                 sbResult.Append("\r\n");
                             }
@@ -1883,8 +1883,8 @@ namespace UpdateVCT
                         for (int j = 0; j < pOutPutLines[i].Count; j++)
                         {
                             sbResult.Append(pOutPutLines[i][j]);
-                            tmpBsm += 1;
-                            if (tmpBsm % 8 == 0)
+                            nRefCount += 1;
+                            if (nRefCount % 8 == 0)
                             {
                                 sbResult.Append("\r\n");
                             }
@@ -1899,7 +1899,7 @@ namespace UpdateVCT
                     // the length would already be 0.
                     sbResult.Length -= 1;
 
-                    AddPolygon(tmpBsm.ToString());
+                    AddPolygon(nRefCount.ToString());
                     AddPolygon(sbResult.ToString());
 
                     nSumCount++;
@@ -1945,7 +1945,7 @@ namespace UpdateVCT
                 IList<int> pPolyLines = null;
                 IList<IList<int>> pOutPutLines = new List<IList<int>>();
                 IPolygon pPolygon = null;
-                int tmpBsm;
+                int nRefCount;
 
                 int nSumCount = 0;
                 int nEcount = 0;
@@ -2015,15 +2015,15 @@ namespace UpdateVCT
                         GroupOIDs(pPolygon, pPolyLines, ref pOutPutLines, ref dicLineFeat);
 
                     sbResult.Length = 0;
-                    tmpBsm = 0;
+                    nRefCount = 0;
                     for (int i = 0; i < pOutPutLines.Count; i++)
                     {
                         // 空间拓扑的界址点有问题，外环与内环都有Ring=1
                         if (i > 0)
                         {
                             sbResult.Append("0");
-                            tmpBsm += 1;
-                            if (tmpBsm % 8 == 0)
+                            nRefCount += 1;
+                            if (nRefCount % 8 == 0)
                             {
                                 sbResult.Append("\r\n");
                             }
@@ -2036,8 +2036,8 @@ namespace UpdateVCT
                         for (int j = 0; j < pOutPutLines[i].Count; j++)
                         {
                             sbResult.Append(pOutPutLines[i][j]);
-                            tmpBsm += 1;
-                            if (tmpBsm % 8 == 0)
+                            nRefCount += 1;
+                            if (nRefCount % 8 == 0)
                             {
                                 sbResult.Append("\r\n");
                             }
@@ -2048,7 +2048,7 @@ namespace UpdateVCT
                         }
                     }
                     if (sbResult.Length > 0)
-                        sbResult.Length -= (tmpBsm % 8 == 0) ? 2 : 1;
+                        sbResult.Length -= (nRefCount % 8 == 0) ? 2 : 1;
                     else
                     {
                         BadCount++;
@@ -2057,7 +2057,7 @@ namespace UpdateVCT
                             LogMsg("导出有误,未找到对应线,标识码" + bsm);
                         }
                     }
-                    WriteLine(tmpBsm.ToString());
+                    WriteLine(nRefCount.ToString());
                     WriteLine(sbResult.ToString());
                     nSumCount++;
                     if (nSumCount % 10000 == 0) { Flush(); }
