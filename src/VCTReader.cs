@@ -163,19 +163,19 @@ namespace UpdateVCT
             {
                 if (key != "")
                 {
-                    int tmpInt=0;
-                    int.TryParse(key,out tmpInt);
-                    if (tmpInt>11 && tmpInt<24)
+                    int nZoneNum=0;
+                    int.TryParse(key,out nZoneNum);
+                    if (nZoneNum>11 && nZoneNum<24)
                     {
                         //6度带
-                        m_SpatialRef = ExportSpatialReference(esriUnits.esriMeters, 50000, 6 * tmpInt - 3, true);
+                        m_SpatialRef = ExportSpatialReference(esriUnits.esriMeters, 50000, 6 * nZoneNum - 3, true);
                         bGS = (m_SpatialRef is IUnknownCoordinateSystem);
                         break;
                     }
-                    if (tmpInt>24 && tmpInt<46)
+                    if (nZoneNum>24 && nZoneNum<46)
                     {
                         //3度带,空间参考的m_ZoneNum在此转换后得到
-                        m_SpatialRef = ExportSpatialReference(esriUnits.esriMeters, 10000, 3 * tmpInt, true);
+                        m_SpatialRef = ExportSpatialReference(esriUnits.esriMeters, 10000, 3 * nZoneNum, true);
                         bGS = (m_SpatialRef is IUnknownCoordinateSystem);
                         break;
                     }
@@ -733,9 +733,9 @@ namespace UpdateVCT
                             // coordinates are treated as having no zone number. With 8 digits,
                             // they are treated as having one. Any other width leaves the default
                             // true but still marks the style as known.
-                            string xx = xys[0].ToString();
-                            int nDot = xx.IndexOf('.');
-                            if (nDot == -1) { nDot = xx.Length; }
+                            string sX = xys[0].ToString();
+                            int nDot = sX.IndexOf('.');
+                            if (nDot == -1) { nDot = sX.Length; }
                             if (nDot == 6) { m_bHasZoneNum = false; }
                             else if (nDot == 8) { m_bHasZoneNum = true; }
                             m_flagKnownZoneNum = true;
@@ -789,7 +789,7 @@ namespace UpdateVCT
                 IList<double> xys = new List<double>();
                 IList<string> strList = new List<string>();
                 double x = 0;
-                bool tmpIssDL = false;
+                bool bIsGC = false;
                 MyPoint polyLabel;
                 IList<int> polyBsm;
                 while (ReadLine(out sLine))
@@ -805,7 +805,7 @@ namespace UpdateVCT
                     FWMC = sLine;
                     // Polygons whose name contains "过程" or ends in "GC" are excluded from the
                     // boundary-code check in RecTopo1.
-                    tmpIssDL = FWMC.Contains("过程") || FWMC.EndsWith("GC");
+                    bIsGC = FWMC.Contains("过程") || FWMC.EndsWith("GC");
                     ReadLine(out sLine);
                     GetSubDouble(sLine, m_Delimiter, xys);
 
@@ -832,7 +832,7 @@ namespace UpdateVCT
                             // Separator 0s and negative ids are stored as they stand, because
                             // ConstructPolygon relies on both.
                             polyBsm.Add(lineBSM);
-                            if (!tmpIssDL)
+                            if (!bIsGC)
                             {
                                 RecTopo1(BSM, YSDM, lineBSM);
                             }
@@ -1226,7 +1226,7 @@ namespace UpdateVCT
                     IPointCollection pointC = pRing as IPointCollection;
                     // Reset for every ring, so the first line of each ring contributes all of its
                     // vertices.
-                    bool isExterior = true;
+                    bool isFirstLine = true;
                     //自第一个元素读取到最后，闭合
                     for (i = kP.Key; i <= kP.Value; i++)
                     {
@@ -1240,19 +1240,19 @@ namespace UpdateVCT
                             if (m_DicLines.ContainsKey(bsm))
                             {
                                 pList = m_DicLines[bsm].PointList;
-                                int count1 = pList.Count;
+                                int nCount = pList.Count;
                                 // Neighbouring lines in a ring share an end vertex, so every line
                                 // after the first skips it. Going backwards, the start is count-2
                                 // instead of count-1. Example: a 4-vertex reversed line adds
                                 // indices 2,1,0 when it is not the first line of the ring, and
                                 // 3,2,1,0 when it is.
-                                int begin1 = count1 - 2;
-                                if (isExterior)
+                                int nBegin = nCount - 2;
+                                if (isFirstLine)
                                 {
-                                    begin1 = count1 - 1;
-                                    isExterior = false;
+                                    nBegin = nCount - 1;
+                                    isFirstLine = false;
                                 }
-                                for (int j = begin1; j >= 0; j--)
+                                for (int j = nBegin; j >= 0; j--)
                                 {
                                     tmpPoint = pList[j].ToESRIPoint();
                                     if (tmpPoint != null)
@@ -1267,16 +1267,16 @@ namespace UpdateVCT
                             if (m_DicLines.ContainsKey(bsm))
                             {
                                 pList = m_DicLines[bsm].PointList;
-                                int count1 = pList.Count;
+                                int nCount = pList.Count;
                                 // Going forwards, every line after the first starts at index 1, so
                                 // the vertex it shares with the previous line is not added twice.
-                                int begin1 = 1;
-                                if (isExterior)
+                                int nBegin = 1;
+                                if (isFirstLine)
                                 {
-                                    begin1 = 0;
-                                    isExterior = false;
+                                    nBegin = 0;
+                                    isFirstLine = false;
                                 }
-                                for (int j = begin1; j < count1; j++)
+                                for (int j = nBegin; j < nCount; j++)
                                 {
                                     tmpPoint = pList[j].ToESRIPoint();
                                     if (tmpPoint != null)
